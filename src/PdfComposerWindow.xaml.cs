@@ -1,0 +1,398 @@
+namespace PersonalOfficeMailer
+{
+    using MahApps.Metro.Controls;
+    using MahApps.Metro.Controls.Dialogs;
+    using Syncfusion.Windows.Controls.RichTextBoxAdv;
+    using Syncfusion.Windows.Shared;
+    using Syncfusion.Windows.Tools.Controls;
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Diagnostics;
+    using System.IO;
+    using System.Linq;
+    using System.Text.RegularExpressions;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Controls.Primitives;
+    using System.Windows.Data;
+    using System.Windows.Media;
+
+    public partial class PdfComposerWindow : MetroWindow
+    {
+        public string PDFName = "";
+        private bool LANG_DE = true;
+
+        public PdfComposerWindow()
+        {
+            InitializeComponent();
+            // Any culture other than German gets English texts.
+            if (System.Threading.Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName != "de")
+            {
+                LANG_DE = false;
+            }
+        }
+
+        private void TablePicker_Click(object sender, RoutedEventArgs e)
+        {
+            if (this.richTextBoxAdv != null && sender is TablePickerUI)
+            {
+                TablePickerUI ui = sender as TablePickerUI;
+                // SelectedCell is zero-based, while the command takes row and column counts.
+                // Picking the top-left cell yields { 1, 1 }.
+                int[] localParameter = new int[] { ui.SelectedCell.Row + 1, ui.SelectedCell.Column + 1 };
+                ui.CommandParameter = localParameter;
+                this.CloseDropDown(ui.Parent);
+            }
+        }
+
+        private async void LoadDOC_Click(object sender, RoutedEventArgs e)
+        {
+            Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
+            dlg.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+
+            if (LANG_DE)
+            {
+                dlg.Filter = "Word Dokument (*.docx)|*.docx|Word 97-2003 Dokument (*.doc)|*.doc|HTML Datei (*.htm;*.html)|*.htm;*.html|Rich Text Format Dokument (*.rtf)|*.rtf|Text Dokument (*.txt)|*.txt|Alle Dateien (*.*)|*.*";
+            }
+            else
+            {
+                dlg.Filter = "Word files (*.docx)|*.docx|Word 97-2003 files (*.doc)|*.doc|HTML files (*.htm;*.html)|*.htm;*.html|Rich Text Format (*.rtf)|*.rtf|Text file (*.txt)|*.txt|all files (*.*)|*.*";
+            }
+
+            if (dlg.ShowDialog() == true)
+            {
+                // A file that vanished after it was picked is skipped without a message.
+                if (dlg.FileName != "" && File.Exists(dlg.FileName))
+                {
+                    try
+                    {
+                        this.richTextBoxAdv.Load(dlg.FileName);
+                        // The title is set only after a successful load.
+                        this.richTextBoxAdv.DocumentTitle = dlg.FileName;
+                    }
+                    catch (Exception ex)
+                    {
+                        MetroDialogSettings MDS = new MetroDialogSettings()
+                        {
+                            AnimateShow = true,
+                            AnimateHide = true,
+                            AffirmativeButtonText = "OK"
+                        };
+
+                        if (LANG_DE)
+                        {
+                            await DialogManager.ShowMessageAsync(this, "Fehler!", "Das Dokument konnte nicht geladen werden. " + ex.Message, MessageDialogStyle.Affirmative, MDS);
+                        }
+                        else
+                        {
+                            await DialogManager.ShowMessageAsync(this, "Error!", "The document could not be loaded. " + ex.Message, MessageDialogStyle.Affirmative, MDS);
+                        }
+                    }
+                }
+            }
+        }
+
+        public void mItem3_Click(object sender, RoutedEventArgs e)
+        {
+            MenuItem item = sender as MenuItem;
+            richTextBoxAdv.Selection.InsertText(item.Header.ToString());
+        }
+
+        private void Ribbon_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+        {
+            // This suppresses the ribbon's own context menu.
+            e.Handled = true;
+        }
+
+        private async void SaveDOC_Click(object sender, RoutedEventArgs e)
+        {
+            string result = await DialogManager.ShowInputAsync(this, LANG_DE ? "Name der PDF Datei? Sie können auch [Textfelder] verwenden." : "Name of the PDF file? You can also use [text fields].", "Name:");
+
+            // A null result means the prompt was cancelled, so no template is written and
+            // DialogResult stays unset.
+            if (result == null)
+            {
+                return;
+            }
+
+            PDFName = result;
+
+            // The name keeps only ASCII letters, digits, spaces, parentheses, underscores and
+            // hyphens. For example "Rechnung [Name].pdf" becomes "Rechnung Namepdf", and "Müller"
+            // becomes "Mller". An input made only of other characters leaves an empty name.
+            Regex rgx = new Regex("(?:[^a-zA-Z0-9 ()_-])", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
+            PDFName = rgx.Replace(PDFName, string.Empty);
+
+            richTextBoxAdv.Save(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\CyvaTec\\PersonalOfficeMailer\\PDF_Template.docx");
+
+            // Setting DialogResult closes the window and is valid only when it was opened with
+            // ShowDialog.
+            this.DialogResult = true;
+
+            return;
+        }
+
+        private void Vorschau_Click(object sender, RoutedEventArgs e)
+        {
+            // The document is saved first so the preview reflects the current edits. It writes to
+            // the same template path that saving uses.
+            richTextBoxAdv.Save(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\CyvaTec\\PersonalOfficeMailer\\PDF_Template.docx");
+            Syncfusion.DocIO.DLS.WordDocument document = new Syncfusion.DocIO.DLS.WordDocument(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\CyvaTec\\PersonalOfficeMailer\\PDF_Template.docx");
+            // DocIO needs a chart converter to render charts when converting to PDF.
+            document.ChartToImageConverter = new Syncfusion.OfficeChartToImageConverter.ChartToImageConverter();
+            Syncfusion.Pdf.PdfDocument pdfDocument = new Syncfusion.DocToPDFConverter.DocToPDFConverter().ConvertToPDF(document);
+            pdfDocument.Save(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\CyvaTec\\PersonalOfficeMailer\\Vorschau.pdf");
+            // Both documents are closed before the viewer starts so the PDF file is fully written.
+            pdfDocument.Close(true);
+            document.Close();
+            // This opens the PDF with the application registered for that file type.
+            Process.Start(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\CyvaTec\\PersonalOfficeMailer\\Vorschau.pdf");
+        }
+
+        private void IncreaseFontSizeButton_Click(object sender, RoutedEventArgs e)
+        {
+            double[] fontSizeSource = new double[] { 8, 9, 10, 11, 12, 14, 16, 18, 20, 24, 26, 28, 36, 48, 72, 96 };
+            if (this.richTextBoxAdv != null)
+            {
+                // At or beyond the largest list size (96) the size grows by 10 with no upper
+                // bound, so 96 becomes 106. Because of this early return, line 370 never runs past
+                // the last combo index.
+                if (this.richTextBoxAdv.Selection.CharacterFormat.FontSize >= fontSizeSource[fontSizeSource.Length - 1])
+                {
+                    this.richTextBoxAdv.Selection.CharacterFormat.FontSize += 10;
+                    return;
+                }
+                // SelectedIndex is -1 when the current size is not one of the listed sizes,
+                // because the combo box is bound two-way to the selection's FontSize.
+                if (fontSizeComboBox.SelectedIndex < 0)
+                {
+                    if (this.richTextBoxAdv.Selection.CharacterFormat.FontSize < 1)
+                    {
+                        this.richTextBoxAdv.Selection.CharacterFormat.FontSize = 8;
+                        return;
+                    }
+                    if (this.richTextBoxAdv.Selection.CharacterFormat.FontSize < 8)
+                    {
+                        this.richTextBoxAdv.Selection.CharacterFormat.FontSize += 1;
+                        return;
+                    }
+
+                    // The nearest list size is the current size itself or its closest neighbour,
+                    // so taking the second entry steps up to the next one. OrderBy is stable, so
+                    // ties keep list order. A size of 13 is 1 from both 12 and 14, and 12 comes
+                    // first, so the result is 14. A size of 15 gives 16.
+                    this.richTextBoxAdv.Selection.CharacterFormat.FontSize = fontSizeSource.OrderBy(d => Math.Abs(d - this.richTextBoxAdv.Selection.CharacterFormat.FontSize)).ElementAt(1);
+                    return;
+                }
+                this.fontSizeComboBox.SelectedIndex += 1;
+            }
+        }
+
+        private void DecreaseFontSizeButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (this.richTextBoxAdv != null)
+            {
+                // This keeps the size above zero. A size of 1 or less is left unchanged.
+                if (this.richTextBoxAdv.Selection.CharacterFormat.FontSize - 1 <= 0)
+                    return;
+
+                double[] fontSizeSource = { 8, 9, 10, 11, 12, 14, 16, 18, 20, 24, 26, 28, 36, 48, 72, 96 };
+                if (fontSizeComboBox.SelectedIndex > 0)
+                {
+                    this.fontSizeComboBox.SelectedIndex -= 1;
+                    return;
+                }
+                if (this.richTextBoxAdv.Selection.CharacterFormat.FontSize <= 8)
+                {
+                    this.richTextBoxAdv.Selection.CharacterFormat.FontSize -= 1;
+                    return;
+                }
+                // Above the list the size steps down by 10 while the result stays above 96. For
+                // example 110 becomes 100, but 100 falls through and snaps to 96.
+                if (this.richTextBoxAdv.Selection.CharacterFormat.FontSize - 10 > fontSizeSource[fontSizeSource.Length - 1])
+                {
+                    this.richTextBoxAdv.Selection.CharacterFormat.FontSize -= 10;
+                    return;
+                }
+                // This takes the nearest list size. Ties resolve to the smaller entry because
+                // OrderBy is stable, so 13 becomes 12 and 100 becomes 96.
+                this.richTextBoxAdv.Selection.CharacterFormat.FontSize = fontSizeSource.OrderBy(d => Math.Abs(d - this.richTextBoxAdv.Selection.CharacterFormat.FontSize)).ElementAt(0);
+            }
+        }
+
+        private void BulletedListSplitButton_Click(object sender, RoutedEventArgs e)
+        {
+            ListViewModel listViewModel = (sender as FrameworkElement).DataContext as ListViewModel;
+            if (string.IsNullOrEmpty(listViewModel.ListName) || listViewModel.ListName == "NoList" || listViewModel.ListName == "Null" || !listViewModel.ListName.StartsWith("_Bullet"))
+                listViewModel.ListName = "_Bullet_Dot";
+            else
+                listViewModel.ListName = "NoList";
+        }
+
+        private void NumberedListSplitButton_Click(object sender, RoutedEventArgs e)
+        {
+            ListViewModel listViewModel = (sender as FrameworkElement).DataContext as ListViewModel;
+            if (string.IsNullOrEmpty(listViewModel.ListName) || listViewModel.ListName == "NoList" || listViewModel.ListName == "Null" || !listViewModel.ListName.StartsWith("_Numbering"))
+                listViewModel.ListName = "_Numbering_Number_Dot";
+            else
+                listViewModel.ListName = "NoList";
+        }
+
+        private void Ribbon_Loaded(object sender, RoutedEventArgs e)
+        {
+            // The binding resolves against the ribbon's DataContext, which is the rich text box.
+            // The converter maps the nullable font colour to the palette's colour.
+            this.fontColorPicker.SetBinding(ColorPickerPalette.ColorProperty, new Binding()
+            {
+                Path = new PropertyPath("Selection.CharacterFormat.FontColor", new object[0]),
+                Mode = BindingMode.TwoWay,
+                Converter = new FontColorConverter()
+            });
+            this.noHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
+            this.yellowHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
+            this.brightGreenHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
+            this.turquoiseHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
+            this.pinkHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
+            this.blueHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
+            this.redHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
+            this.darkBlueHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
+            this.tealHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
+            this.greenHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
+            this.violetHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
+            this.darkRedHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
+            this.darkYellowHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
+            this.darkGrayHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
+            this.lightGrayHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
+            this.blackHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
+            if (this.fontFamilyComboBox != null)
+                this.fontFamilyComboBox.ItemsSource = (IEnumerable)this.GetFontFamilySource();
+            if (this.fontSizeComboBox != null)
+                this.fontSizeComboBox.ItemsSource = (IEnumerable)new double[16]
+                {
+                    8.0,
+                    9.0,
+                    10.0,
+                    11.0,
+                    12.0,
+                    14.0,
+                    16.0,
+                    18.0,
+                    20.0,
+                    24.0,
+                    26.0,
+                    28.0,
+                    36.0,
+                    48.0,
+                    72.0,
+                    96.0
+                };
+            if (this.richTextBoxAdv != null)
+                this.richTextBoxAdv.Focus();
+            this.InitListOptions();
+        }
+
+        private void InitListOptions()
+        {
+        }
+
+        private List<string> GetFontFamilySource()
+        {
+            List<string> stringList = new List<string>();
+            foreach (System.Windows.Media.FontFamily systemFontFamily in Fonts.SystemFontFamilies)
+                stringList.Add(systemFontFamily.Source);
+            return stringList;
+        }
+
+        private void DropDownItem_Click(object sender, RoutedEventArgs e)
+        {
+            this.CloseDropDown((sender as FrameworkElement).Parent);
+        }
+
+        private void CloseDropDown(object obj)
+        {
+            // This walks up the visual parents to the first DropDownButton or SplitButton. Only a
+            // DropDownButton is closed here.
+            for (; !(obj is DropDownButton) && !(obj is SplitButton);)
+                obj = (obj as FrameworkElement).Parent;
+            if (!(obj is DropDownButton))
+                return;
+            (obj as DropDownButton).IsDropDownOpen = false;
+        }
+
+        private void FontColorSplitButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (this.fontColorPicker != null && this.richTextBoxAdv != null && (this.fontColorPicker.RecentlyUsedCollection.Count > 0 && this.fontColorPicker.RecentlyUsedCollection[0].Color is SolidColorBrush))
+            {
+                // The split part reapplies the most recently picked colour. With no history or a
+                // non-solid brush it falls back to opaque red (ARGB 255, 255, 0, 0).
+                this.richTextBoxAdv.Selection.CharacterFormat.FontColor = new System.Windows.Media.Color?(((SolidColorBrush)this.fontColorPicker.RecentlyUsedCollection[0].Color).Color);
+            }
+            else
+            {
+                this.richTextBoxAdv.Selection.CharacterFormat.FontColor = new System.Windows.Media.Color?(System.Windows.Media.Color.FromArgb((byte)byte.MaxValue, (byte)255, (byte)0, (byte)0));
+            }
+        }
+
+        private void HighlightColorSplitButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (this.richTextBoxAdv != null)
+            {
+                HighlightColor? highlightColor1 = this.richTextBoxAdv.Selection.CharacterFormat.HighlightColor;
+                var highlightColor2 = HighlightColor.NoColor;
+                // Any state other than an explicit NoColor clears the highlight, including a null
+                // value for mixed selections. Only text that is known to be unhighlighted gets
+                // yellow.
+                if (!(highlightColor1.GetValueOrDefault() == highlightColor2 & highlightColor1.HasValue))
+                {
+                    this.richTextBoxAdv.Selection.CharacterFormat.HighlightColor = new HighlightColor?(HighlightColor.NoColor);
+                    return;
+                }
+            }
+            this.richTextBoxAdv.Selection.CharacterFormat.HighlightColor = new HighlightColor?(HighlightColor.Yellow);
+        }
+
+        private void FontColorPicker_SelectedBrushChanged(object sender, SelectedBrushChangedEventArgs e)
+        {
+            SplitButton splitButton = (SplitButton)this.fontColorPicker.Parent;
+            if (splitButton == null)
+                return;
+            splitButton.IsDropDownOpen = false;
+        }
+
+        private async void InsertURL_Click(object sender, RoutedEventArgs e)
+        {
+            MetroDialogSettings MDS = new MetroDialogSettings()
+            {
+                AnimateShow = true,
+                AnimateHide = true,
+                AffirmativeButtonText = "OK",
+                DefaultText = "https://"
+            };
+
+            if (LANG_DE)
+            {
+                string url = await DialogManager.ShowInputAsync(this, "Bilddatei von URL einfügen", "URL (https:// http://)", MDS);
+
+                // Cancelling or clearing the field inserts nothing.
+                if (url == null || url == "")
+                {
+                    return;
+                }
+
+                this.richTextBoxAdv.Selection.InsertPicture(url);
+            }
+            else
+            {
+                string url = await DialogManager.ShowInputAsync(this, "Insert image from URL", "URL (https:// http://)", MDS);
+
+                if (url == null || url == "")
+                {
+                    return;
+                }
+
+                this.richTextBoxAdv.Selection.InsertPicture(url);
+            }
+        }
+    }
+}
