@@ -26,8 +26,6 @@ using Syncfusion.DocToPDFConverter;
 using Syncfusion.OfficeChart;
 using Syncfusion.OfficeChartToImageConverter;
 using Syncfusion.Pdf;
-using Syncfusion.Windows.Controls.RichTextBoxAdv.Implementation;
-using Syncfusion.Windows.Controls.RichTextBoxAdv.InternalStructures;
 using Syncfusion.Windows.Tools.Controls;
 using System.Data;
 using System.Data.OleDb;
@@ -1313,7 +1311,7 @@ namespace PersonalOfficeMailer
 
         private void AddPDF_Click(object sender, RoutedEventArgs e)           // PDF generieren
         {
-            pdf f = new pdf();
+            PdfComposerWindow f = new PdfComposerWindow();
             f.myContextMenu.Items.Clear();
             foreach (DataColumn c in Tabelle.Columns)
             {

@@ -3,7 +3,6 @@ namespace PersonalOfficeMailer
     using MahApps.Metro.Controls;
     using MahApps.Metro.Controls.Dialogs;
     using Syncfusion.Windows.Controls.RichTextBoxAdv;
-    using Syncfusion.Windows.Shared;
     using Syncfusion.Windows.Tools.Controls;
     using System;
     using System.Collections;
