@@ -1923,6 +1923,10 @@ namespace PersonalOfficeMailer
                             {
                                 Projekt p = ser.Deserialize(wr) as Projekt;
                                 TB_Betreff.Text = p.Betreff;
+                                last_db = p.Datenbank;
+                                last_db_type = p.DatenbankTyp;
+                                last_table = p.Tabelle;
+                                last_table_index = p.TabelleIndex;
                                 // The mail text is loaded only if the saved document still exists.
                                 // Otherwise the current editor content stays.
                                 if (p.EmailText != "")
@@ -1930,6 +1934,7 @@ namespace PersonalOfficeMailer
                                     if (File.Exists(p.EmailText))
                                     {
                                         richTextBoxAdv.Load(p.EmailText);
+                                        last_doc = p.EmailText;
                                     }
                                 }
                                 if (p.DatenbankTyp == 1)
@@ -2066,11 +2071,11 @@ namespace PersonalOfficeMailer
                                 CB_Empfaenger.SelectedIndex = index;  // Email Feld Index
                                 if (LANG_DE)
                                 {
-                                    Label_Datenbank.Content = "Datenbank: " + p.Datenbank + "  -  Tabelle: " + p.Tabelle + "  -  " + (((DataView)myDataGrid.ItemsSource).Count - 1).ToString() + " Datensätze";
+                                    Label_Datenbank.Content = "Datenbank: " + p.Datenbank + "  -  Tabelle: " + p.Tabelle + "  -  " + ((DataView)myDataGrid.ItemsSource).Count.ToString() + " Datensätze";
                                 }
                                 else
                                 {
-                                    Label_Datenbank.Content = "Database: " + p.Datenbank + "  -  Table: " + p.Tabelle + "  -  " + (((DataView)myDataGrid.ItemsSource).Count - 1).ToString() + " Records";
+                                    Label_Datenbank.Content = "Database: " + p.Datenbank + "  -  Table: " + p.Tabelle + "  -  " + ((DataView)myDataGrid.ItemsSource).Count.ToString() + " Records";
                                 }
 
                             }
@@ -2467,11 +2472,11 @@ namespace PersonalOfficeMailer
                             CB_Empfaenger.SelectedIndex = 0;
                             if (LANG_DE)
                             {
-                                Label_Datenbank.Content = "Datenbank: " + Path.GetFileName(openFileDialog.FileName) + "  -  Tabelle: " + workbook.ActiveSheet.Name + "  -  " + (workbook.ActiveSheet.Rows.Count() - 1).ToString() + " Datensätze";
+                                Label_Datenbank.Content = "Datenbank: " + Path.GetFileName(openFileDialog.FileName) + "  -  Tabelle: " + worksheet.Name + "  -  " + (worksheet.Rows.Count() - 1).ToString() + " Datensätze";
                             }
                             else
                             {
-                                Label_Datenbank.Content = "Database: " + Path.GetFileName(openFileDialog.FileName) + "  -  Table: " + workbook.ActiveSheet.Name + "  -  " + (workbook.ActiveSheet.Rows.Count() - 1).ToString() + " Records";
+                                Label_Datenbank.Content = "Database: " + Path.GetFileName(openFileDialog.FileName) + "  -  Table: " + worksheet.Name + "  -  " + (worksheet.Rows.Count() - 1).ToString() + " Records";
                             }
 
                         }
@@ -2668,11 +2673,11 @@ namespace PersonalOfficeMailer
                             CB_Empfaenger.SelectedIndex = 0;
                             if (LANG_DE)
                             {
-                                Label_Datenbank.Content = "Datenbank: " + con.DataSource + "  -  Tabelle: " + a.CB_Auswahl.SelectedValue.ToString() + "  -  " + (((DataView)myDataGrid.ItemsSource).Count - 1).ToString() + " Datensätze";
+                                Label_Datenbank.Content = "Datenbank: " + con.DataSource + "  -  Tabelle: " + a.CB_Auswahl.SelectedValue.ToString() + "  -  " + ((DataView)myDataGrid.ItemsSource).Count.ToString() + " Datensätze";
                             }
                             else
                             {
-                                Label_Datenbank.Content = "Database: " + con.DataSource + "  -  Table: " + a.CB_Auswahl.SelectedValue.ToString() + "  -  " + (((DataView)myDataGrid.ItemsSource).Count - 1).ToString() + " Records";
+                                Label_Datenbank.Content = "Database: " + con.DataSource + "  -  Table: " + a.CB_Auswahl.SelectedValue.ToString() + "  -  " + ((DataView)myDataGrid.ItemsSource).Count.ToString() + " Records";
                             }
 
                         }
