@@ -294,6 +294,46 @@ namespace PersonalOfficeMailer
 
         private void InitListOptions()
         {
+            ListViewModel listViewModel = new ListViewModel(this.richTextBoxAdv);
+            // Each list button is checked while the caret's paragraph has its list; clicking it
+            // applies the list and closes the drop-down.
+            Dictionary<ToggleButton, string> listButtons = new Dictionary<ToggleButton, string>()
+            {
+                { this.noBulletButton, "NoList" },
+                { this.dotBulletButton, "_Bullet_Dot" },
+                { this.circleBulletButton, "_Bullet_Circle" },
+                { this.squareBulletButton, "_Bullet_Square" },
+                { this.flowerBulletButton, "_Bullet_Flower" },
+                { this.arrowBulletButton, "_Bullet_Arrow" },
+                { this.tickBulletButton, "_Bullet_Tick" },
+                { this.noNumberingButton, "NoList" },
+                { this.numberDotNumberingButton, "_Numbering_Number_Dot" },
+                { this.numberBraceNumberingButton, "_Numbering_Number_Brace" },
+                { this.upRomanNumberingButton, "_Numbering_UpRoman" },
+                { this.upLetterNumberingButton, "_Numbering_UpLetter" },
+                { this.lowLetterBraceNumberingButton, "_Numbering_LowLetter_Brace" },
+                { this.lowLetterDotNumberingButton, "_Numbering_LowLetter_Dot" },
+                { this.lowRomanNumberingButton, "_Numbering_LowRoman" },
+                { this.noListButton, "NoList" },
+                { this.normalListButton, "_List_Normal" },
+                { this.multilevelListButton, "_List_Multilevel" },
+                { this.bulletedListButton, "_List_Bullet" }
+            };
+            foreach (KeyValuePair<ToggleButton, string> listButton in listButtons)
+            {
+                listButton.Key.SetBinding(ToggleButton.IsCheckedProperty, new Binding()
+                {
+                    Source = listViewModel,
+                    Path = new PropertyPath("ListName", new object[0]),
+                    Converter = new ListToggleConverter(),
+                    ConverterParameter = listButton.Value
+                });
+                listButton.Key.Click += new RoutedEventHandler(this.DropDownItem_Click);
+            }
+            this.bulletedListSplitButton.DataContext = listViewModel;
+            this.bulletedListSplitButton.Click += new RoutedEventHandler(this.BulletedListSplitButton_Click);
+            this.numberedListSplitButton.DataContext = listViewModel;
+            this.numberedListSplitButton.Click += new RoutedEventHandler(this.NumberedListSplitButton_Click);
         }
 
         private List<string> GetFontFamilySource()
