@@ -8,22 +8,23 @@ using System.Windows.Media;
 namespace Syncfusion.Windows.Tools.Controls
 {
     /// <summary>
-    /// A labelled toggle that opens a popup showing the Content. The Content stays the button's
-    /// logical child, so its Parent is this button and it inherits the DataContext.
+    /// What DropDownButton and SplitButton share: a Label, a popup showing the Content that
+    /// IsDropDownOpen opens and closes, and a SizeForm. The Content stays the button's logical
+    /// child, so its Parent is this button and it inherits the DataContext.
     /// </summary>
-    public class DropDownButton : ContentControl
+    public abstract class DropDownButtonBase : ContentControl
     {
         public static readonly DependencyProperty LabelProperty = DependencyProperty.Register(
-            "Label", typeof(string), typeof(DropDownButton));
+            "Label", typeof(string), typeof(DropDownButtonBase));
 
         public static readonly DependencyProperty IsDropDownOpenProperty = DependencyProperty.Register(
-            "IsDropDownOpen", typeof(bool), typeof(DropDownButton), DropDownParts.CreateOpenMetadata());
+            "IsDropDownOpen", typeof(bool), typeof(DropDownButtonBase), DropDownParts.CreateOpenMetadata());
 
         private SizeForm sizeForm;
 
-        public DropDownButton()
+        protected DropDownButtonBase(bool split)
         {
-            Template = DropDownParts.CreateTemplate(false);
+            Template = DropDownParts.CreateTemplate(split);
             Focusable = false; // the inner buttons take the focus
             Margin = new Thickness(2);
             SizeForm = SizeForm.Small;
@@ -48,30 +49,26 @@ namespace Syncfusion.Windows.Tools.Controls
         }
     }
 
+    /// <summary>A labelled toggle that opens a popup showing the Content.</summary>
+    public class DropDownButton : DropDownButtonBase
+    {
+        public DropDownButton() : base(false)
+        {
+        }
+    }
+
     /// <summary>
     /// Like DropDownButton, but split: the main part raises Click, the arrow opens the popup.
     /// Not a DropDownButton subclass, so "is DropDownButton" stays false for it.
     /// </summary>
-    public class SplitButton : ContentControl
+    public class SplitButton : DropDownButtonBase
     {
-        public static readonly DependencyProperty LabelProperty =
-            DropDownButton.LabelProperty.AddOwner(typeof(SplitButton));
-
-        public static readonly DependencyProperty IsDropDownOpenProperty =
-            DropDownButton.IsDropDownOpenProperty.AddOwner(typeof(SplitButton), DropDownParts.CreateOpenMetadata());
-
         /// <summary>Its own event, so button clicks inside the drop-down do not count as Click.</summary>
         public static readonly RoutedEvent ClickEvent = EventManager.RegisterRoutedEvent(
             "Click", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(SplitButton));
 
-        private SizeForm sizeForm;
-
-        public SplitButton()
+        public SplitButton() : base(true)
         {
-            Template = DropDownParts.CreateTemplate(true);
-            Focusable = false; // the inner buttons take the focus
-            Margin = new Thickness(2);
-            SizeForm = SizeForm.Small;
             AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler(OnButtonClick));
         }
 
@@ -79,24 +76,6 @@ namespace Syncfusion.Windows.Tools.Controls
         {
             add { AddHandler(ClickEvent, value); }
             remove { RemoveHandler(ClickEvent, value); }
-        }
-
-        public string Label
-        {
-            get { return (string)GetValue(LabelProperty); }
-            set { SetValue(LabelProperty, value); }
-        }
-
-        public bool IsDropDownOpen
-        {
-            get { return (bool)GetValue(IsDropDownOpenProperty); }
-            set { SetValue(IsDropDownOpenProperty, value); }
-        }
-
-        public SizeForm SizeForm
-        {
-            get { return sizeForm; }
-            set { sizeForm = value; RibbonLayout.Apply(this, value); }
         }
 
         // A click of the main part becomes this button's Click (sender is the SplitButton);
@@ -131,11 +110,11 @@ namespace Syncfusion.Windows.Tools.Controls
         {
             var open = new Binding
             {
-                Path = new PropertyPath(DropDownButton.IsDropDownOpenProperty),
+                Path = new PropertyPath(DropDownButtonBase.IsDropDownOpenProperty),
                 RelativeSource = RelativeSource.TemplatedParent,
                 Mode = BindingMode.TwoWay
             };
-            var label = new TemplateBindingExtension(DropDownButton.LabelProperty);
+            var label = new TemplateBindingExtension(DropDownButtonBase.LabelProperty);
 
             var root = new FrameworkElementFactory(typeof(StackPanel));
             root.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
