@@ -363,6 +363,9 @@ namespace PersonalOfficeMailer
 
         private void Ribbon_Loaded(object sender, RoutedEventArgs e)
         {
+            // The tab's content is loaded again on every visit of the tab; the handlers and
+            // bindings below are joined on the first visit only.
+            ribbon.Loaded -= Ribbon_Loaded;
             fontColorPicker.SetBinding(Syncfusion.Windows.Tools.Controls.ColorPickerPalette.ColorProperty, new Binding
             {
                 Path = new PropertyPath("Selection.CharacterFormat.FontColor"),
@@ -1211,8 +1214,10 @@ namespace PersonalOfficeMailer
             }
             CID_ERSETZEN = false;
             btn_abbruch.IsEnabled = false;
-            btn_Testmail.IsEnabled = true;
-            btn_senden.IsEnabled = true;
+            // Drops the rows the run deleted (a table from Access only marks them), so that
+            // UpdateInfo counts only the records left to send.
+            Tabelle.AcceptChanges();
+            UpdateInfo();
             // Resets the test flag that Btn_Testmail_Click set before calling this handler.
             TEST = false;
         }
