@@ -37,7 +37,10 @@ namespace Microsoft.Office.Interop.Outlook
         public IEnumerator GetEnumerator() => List.GetEnumerator();
     }
 
-    /// <summary>A contact; each property comes from the attribute of the same name.</summary>
+    /// <summary>
+    /// A contact; each property comes from the attribute of the same name. A whole address that
+    /// is not given is made from its parts: the street, then postal code and city.
+    /// </summary>
     public class ContactItem
     {
         internal ContactItem(XElement e)
@@ -46,6 +49,19 @@ namespace Microsoft.Office.Interop.Outlook
             {
                 p.SetValue(this, NameSpace.Attr(e, p.Name));
             }
+            if (HomeAddress == "")
+            {
+                HomeAddress = Lines(HomeAddressStreet, HomeAddressPostalCode + " " + HomeAddressCity);
+            }
+            if (BusinessAddress == "")
+            {
+                BusinessAddress = Lines(BusinessAddressStreet, BusinessAddressPostalCode + " " + BusinessAddressCity);
+            }
+        }
+
+        private static string Lines(params string[] lines)
+        {
+            return string.Join("\r\n", lines.Select(l => l.Trim()).Where(l => l != ""));
         }
 
         public string Title { get; set; }
