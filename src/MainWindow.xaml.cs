@@ -472,7 +472,7 @@ namespace PersonalOfficeMailer
             {
                 var sizes = new double[] { 8, 9, 10, 11, 12, 14, 16, 18, 20, 24, 26, 28, 36, 48, 72, 96 };
                 // Sizes at or above 96 grow in steps of 10. Below 8 they grow by 1. In between,
-                // the second entry ordered by distance is taken; 13 becomes 14.
+                // the next list size above is taken; 13 becomes 14.
                 if (richTextBoxAdv.Selection.CharacterFormat.FontSize >= sizes[sizes.Length - 1])
                 {
                     richTextBoxAdv.Selection.CharacterFormat.FontSize += 10;
@@ -489,7 +489,7 @@ namespace PersonalOfficeMailer
                     }
                     else
                     {
-                        richTextBoxAdv.Selection.CharacterFormat.FontSize = sizes.OrderBy(d => Math.Abs(d - richTextBoxAdv.Selection.CharacterFormat.FontSize)).ElementAt(1);
+                        richTextBoxAdv.Selection.CharacterFormat.FontSize = sizes.First(d => d > richTextBoxAdv.Selection.CharacterFormat.FontSize);
                     }
                 }
                 else
@@ -542,9 +542,8 @@ namespace PersonalOfficeMailer
                 }
                 else
                 {
-                    // Takes the nearest list size. For example, 13 becomes 12, because 12 is
-                    // listed before 14.
-                    richTextBoxAdv.Selection.CharacterFormat.FontSize = sizes.OrderBy(d => Math.Abs(d - richTextBoxAdv.Selection.CharacterFormat.FontSize)).ElementAt(0);
+                    // Takes the next list size below. For example, 13 becomes 12 and 23 becomes 20.
+                    richTextBoxAdv.Selection.CharacterFormat.FontSize = sizes.Last(d => d < richTextBoxAdv.Selection.CharacterFormat.FontSize);
                 }
             }
         }

@@ -178,11 +178,9 @@ namespace PersonalOfficeMailer
                         return;
                     }
 
-                    // The nearest list size is the current size itself or its closest neighbour,
-                    // so taking the second entry steps up to the next one. OrderBy is stable, so
-                    // ties keep list order. A size of 13 is 1 from both 12 and 14, and 12 comes
-                    // first, so the result is 14. A size of 15 gives 16.
-                    this.richTextBoxAdv.Selection.CharacterFormat.FontSize = fontSizeSource.OrderBy(d => Math.Abs(d - this.richTextBoxAdv.Selection.CharacterFormat.FontSize)).ElementAt(1);
+                    // This takes the next list size above the current one, so 13 becomes 14 and 23
+                    // becomes 24.
+                    this.richTextBoxAdv.Selection.CharacterFormat.FontSize = fontSizeSource.First(d => d > this.richTextBoxAdv.Selection.CharacterFormat.FontSize);
                     return;
                 }
                 this.fontSizeComboBox.SelectedIndex += 1;
@@ -215,9 +213,9 @@ namespace PersonalOfficeMailer
                     this.richTextBoxAdv.Selection.CharacterFormat.FontSize -= 10;
                     return;
                 }
-                // This takes the nearest list size. Ties resolve to the smaller entry because
-                // OrderBy is stable, so 13 becomes 12 and 100 becomes 96.
-                this.richTextBoxAdv.Selection.CharacterFormat.FontSize = fontSizeSource.OrderBy(d => Math.Abs(d - this.richTextBoxAdv.Selection.CharacterFormat.FontSize)).ElementAt(0);
+                // This takes the next list size below the current one, so 13 becomes 12, 23
+                // becomes 20 and 100 becomes 96.
+                this.richTextBoxAdv.Selection.CharacterFormat.FontSize = fontSizeSource.Last(d => d < this.richTextBoxAdv.Selection.CharacterFormat.FontSize);
             }
         }
 
