@@ -133,7 +133,7 @@ namespace PersonalOfficeMailer
             return;
         }
 
-        private void Vorschau_Click(object sender, RoutedEventArgs e)
+        private async void Vorschau_Click(object sender, RoutedEventArgs e)
         {
             // The document is saved first so the preview reflects the current edits. It writes to
             // the same template path that saving uses.
@@ -142,10 +142,22 @@ namespace PersonalOfficeMailer
             // DocIO needs a chart converter to render charts when converting to PDF.
             document.ChartToImageConverter = new Syncfusion.OfficeChartToImageConverter.ChartToImageConverter();
             Syncfusion.Pdf.PdfDocument pdfDocument = new Syncfusion.DocToPDFConverter.DocToPDFConverter().ConvertToPDF(document);
-            pdfDocument.Save(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\CyvaTec\\PersonalOfficeMailer\\Vorschau.pdf");
-            // Both documents are closed before the viewer starts so the PDF file is fully written.
-            pdfDocument.Close(true);
-            document.Close();
+            try
+            {
+                pdfDocument.Save(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\CyvaTec\\PersonalOfficeMailer\\Vorschau.pdf");
+            }
+            catch (IOException ex)
+            {
+                // The previous preview may still be open and locked in the viewer.
+                await DialogManager.ShowMessageAsync(this, LANG_DE ? "Fehler!" : "Error!", (LANG_DE ? "Die Vorschau konnte nicht gespeichert werden. " : "The preview could not be saved. ") + ex.Message);
+                return;
+            }
+            finally
+            {
+                // Both documents are closed before the viewer starts so the PDF file is fully written.
+                pdfDocument.Close(true);
+                document.Close();
+            }
             // This opens the PDF with the application registered for that file type.
             Process.Start(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\CyvaTec\\PersonalOfficeMailer\\Vorschau.pdf");
         }
