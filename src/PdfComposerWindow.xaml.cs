@@ -117,11 +117,11 @@ namespace PersonalOfficeMailer
 
             PDFName = result;
 
-            // The name keeps only ASCII letters, digits, spaces, parentheses, square brackets,
-            // underscores and hyphens, so [text fields] stay for the send loop to replace. For
-            // example "Rechnung [Name].pdf" becomes "Rechnung [Name]pdf", and "Müller" becomes
-            // "Mller". An input made only of other characters leaves an empty name.
-            Regex rgx = new Regex("(?:[^a-zA-Z0-9 ()_\\[\\]-])", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
+            // The name keeps only letters, digits, spaces, parentheses, square brackets,
+            // underscores and hyphens, so [text fields] such as [Straße] stay for the send loop to
+            // replace. For example "Rechnung [Name].pdf" becomes "Rechnung [Name]pdf". An input
+            // made only of other characters leaves an empty name.
+            Regex rgx = new Regex("(?:[^\\p{L}0-9 ()_\\[\\]-])", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
             PDFName = rgx.Replace(PDFName, string.Empty);
 
             richTextBoxAdv.Save(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\CyvaTec\\PersonalOfficeMailer\\PDF_Template.docx");
