@@ -5,7 +5,6 @@ namespace PersonalOfficeMailer
     using Syncfusion.Windows.Controls.RichTextBoxAdv;
     using Syncfusion.Windows.Tools.Controls;
     using System;
-    using System.Collections;
     using System.Collections.Generic;
     using System.Diagnostics;
     using System.IO;
@@ -39,8 +38,7 @@ namespace PersonalOfficeMailer
                 TablePickerUI ui = sender as TablePickerUI;
                 // SelectedCell is zero-based, while the command takes row and column counts.
                 // Picking the top-left cell yields { 1, 1 }.
-                int[] localParameter = new int[] { ui.SelectedCell.Row + 1, ui.SelectedCell.Column + 1 };
-                ui.CommandParameter = localParameter;
+                ui.CommandParameter = new int[] { ui.SelectedCell.Row + 1, ui.SelectedCell.Column + 1 };
                 this.CloseDropDown(ui.Parent);
             }
         }
@@ -255,7 +253,7 @@ namespace PersonalOfficeMailer
             // The converter maps the nullable font colour to the palette's colour.
             this.fontColorPicker.SetBinding(ColorPickerPalette.ColorProperty, new Binding()
             {
-                Path = new PropertyPath("Selection.CharacterFormat.FontColor", new object[0]),
+                Path = new PropertyPath("Selection.CharacterFormat.FontColor"),
                 Mode = BindingMode.TwoWay,
                 Converter = new FontColorConverter()
             });
@@ -276,27 +274,9 @@ namespace PersonalOfficeMailer
             this.lightGrayHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
             this.blackHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
             if (this.fontFamilyComboBox != null)
-                this.fontFamilyComboBox.ItemsSource = (IEnumerable)this.GetFontFamilySource();
+                this.fontFamilyComboBox.ItemsSource = this.GetFontFamilySource();
             if (this.fontSizeComboBox != null)
-                this.fontSizeComboBox.ItemsSource = (IEnumerable)new double[16]
-                {
-                    8.0,
-                    9.0,
-                    10.0,
-                    11.0,
-                    12.0,
-                    14.0,
-                    16.0,
-                    18.0,
-                    20.0,
-                    24.0,
-                    26.0,
-                    28.0,
-                    36.0,
-                    48.0,
-                    72.0,
-                    96.0
-                };
+                this.fontSizeComboBox.ItemsSource = new double[] { 8, 9, 10, 11, 12, 14, 16, 18, 20, 24, 26, 28, 36, 48, 72, 96 };
             if (this.richTextBoxAdv != null)
                 this.richTextBoxAdv.Focus();
             this.InitListOptions();
@@ -334,7 +314,7 @@ namespace PersonalOfficeMailer
                 listButton.Key.SetBinding(ToggleButton.IsCheckedProperty, new Binding()
                 {
                     Source = listViewModel,
-                    Path = new PropertyPath("ListName", new object[0]),
+                    Path = new PropertyPath("ListName"),
                     Converter = new ListToggleConverter(),
                     ConverterParameter = listButton.Value
                 });
@@ -376,11 +356,11 @@ namespace PersonalOfficeMailer
             {
                 // The split part reapplies the most recently picked colour. With no history or a
                 // non-solid brush it falls back to opaque red (ARGB 255, 255, 0, 0).
-                this.richTextBoxAdv.Selection.CharacterFormat.FontColor = new System.Windows.Media.Color?(((SolidColorBrush)this.fontColorPicker.RecentlyUsedCollection[0].Color).Color);
+                this.richTextBoxAdv.Selection.CharacterFormat.FontColor = ((SolidColorBrush)this.fontColorPicker.RecentlyUsedCollection[0].Color).Color;
             }
             else
             {
-                this.richTextBoxAdv.Selection.CharacterFormat.FontColor = new System.Windows.Media.Color?(System.Windows.Media.Color.FromArgb((byte)byte.MaxValue, (byte)255, (byte)0, (byte)0));
+                this.richTextBoxAdv.Selection.CharacterFormat.FontColor = System.Windows.Media.Color.FromArgb(255, 255, 0, 0);
             }
         }
 
@@ -388,18 +368,16 @@ namespace PersonalOfficeMailer
         {
             if (this.richTextBoxAdv != null)
             {
-                HighlightColor? highlightColor1 = this.richTextBoxAdv.Selection.CharacterFormat.HighlightColor;
-                var highlightColor2 = HighlightColor.NoColor;
                 // Any state other than an explicit NoColor clears the highlight, including a null
                 // value for mixed selections. Only text that is known to be unhighlighted gets
                 // yellow.
-                if (!(highlightColor1.GetValueOrDefault() == highlightColor2 & highlightColor1.HasValue))
+                if (this.richTextBoxAdv.Selection.CharacterFormat.HighlightColor != HighlightColor.NoColor)
                 {
-                    this.richTextBoxAdv.Selection.CharacterFormat.HighlightColor = new HighlightColor?(HighlightColor.NoColor);
+                    this.richTextBoxAdv.Selection.CharacterFormat.HighlightColor = HighlightColor.NoColor;
                     return;
                 }
             }
-            this.richTextBoxAdv.Selection.CharacterFormat.HighlightColor = new HighlightColor?(HighlightColor.Yellow);
+            this.richTextBoxAdv.Selection.CharacterFormat.HighlightColor = HighlightColor.Yellow;
         }
 
         private void FontColorPicker_SelectedBrushChanged(object sender, SelectedBrushChangedEventArgs e)
