@@ -257,22 +257,22 @@ namespace PersonalOfficeMailer
                 Mode = BindingMode.TwoWay,
                 Converter = new FontColorConverter()
             });
-            this.noHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
-            this.yellowHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
-            this.brightGreenHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
-            this.turquoiseHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
-            this.pinkHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
-            this.blueHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
-            this.redHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
-            this.darkBlueHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
-            this.tealHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
-            this.greenHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
-            this.violetHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
-            this.darkRedHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
-            this.darkYellowHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
-            this.darkGrayHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
-            this.lightGrayHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
-            this.blackHighlightButton.Click += new RoutedEventHandler(this.DropDownItem_Click);
+            this.noHighlightButton.Click += this.DropDownItem_Click;
+            this.yellowHighlightButton.Click += this.DropDownItem_Click;
+            this.brightGreenHighlightButton.Click += this.DropDownItem_Click;
+            this.turquoiseHighlightButton.Click += this.DropDownItem_Click;
+            this.pinkHighlightButton.Click += this.DropDownItem_Click;
+            this.blueHighlightButton.Click += this.DropDownItem_Click;
+            this.redHighlightButton.Click += this.DropDownItem_Click;
+            this.darkBlueHighlightButton.Click += this.DropDownItem_Click;
+            this.tealHighlightButton.Click += this.DropDownItem_Click;
+            this.greenHighlightButton.Click += this.DropDownItem_Click;
+            this.violetHighlightButton.Click += this.DropDownItem_Click;
+            this.darkRedHighlightButton.Click += this.DropDownItem_Click;
+            this.darkYellowHighlightButton.Click += this.DropDownItem_Click;
+            this.darkGrayHighlightButton.Click += this.DropDownItem_Click;
+            this.lightGrayHighlightButton.Click += this.DropDownItem_Click;
+            this.blackHighlightButton.Click += this.DropDownItem_Click;
             if (this.fontFamilyComboBox != null)
                 this.fontFamilyComboBox.ItemsSource = this.GetFontFamilySource();
             if (this.fontSizeComboBox != null)
@@ -318,12 +318,12 @@ namespace PersonalOfficeMailer
                     Converter = new ListToggleConverter(),
                     ConverterParameter = listButton.Value
                 });
-                listButton.Key.Click += new RoutedEventHandler(this.DropDownItem_Click);
+                listButton.Key.Click += this.DropDownItem_Click;
             }
             this.bulletedListSplitButton.DataContext = listViewModel;
-            this.bulletedListSplitButton.Click += new RoutedEventHandler(this.BulletedListSplitButton_Click);
+            this.bulletedListSplitButton.Click += this.BulletedListSplitButton_Click;
             this.numberedListSplitButton.DataContext = listViewModel;
-            this.numberedListSplitButton.Click += new RoutedEventHandler(this.NumberedListSplitButton_Click);
+            this.numberedListSplitButton.Click += this.NumberedListSplitButton_Click;
         }
 
         private List<string> GetFontFamilySource()
@@ -343,7 +343,7 @@ namespace PersonalOfficeMailer
         {
             // This walks up the visual parents to the first DropDownButton or SplitButton. Only a
             // DropDownButton is closed here.
-            for (; !(obj is DropDownButton) && !(obj is SplitButton);)
+            while (!(obj is DropDownButton) && !(obj is SplitButton))
                 obj = (obj as FrameworkElement).Parent;
             if (!(obj is DropDownButton))
                 return;
