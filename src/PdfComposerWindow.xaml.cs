@@ -166,8 +166,8 @@ namespace PersonalOfficeMailer
             if (this.richTextBoxAdv != null)
             {
                 // At or beyond the largest list size (96) the size grows by 10 with no upper
-                // bound, so 96 becomes 106. Because of this early return, line 370 never runs past
-                // the last combo index.
+                // bound, so 96 becomes 106. Because of this early return, the step to the next combo
+                // index below never runs past the last one.
                 if (this.richTextBoxAdv.Selection.CharacterFormat.FontSize >= fontSizeSource[fontSizeSource.Length - 1])
                 {
                     this.richTextBoxAdv.Selection.CharacterFormat.FontSize += 10;
