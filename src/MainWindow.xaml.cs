@@ -821,9 +821,8 @@ namespace PersonalOfficeMailer
                 {
                     tbStatus.Text = Aktuell.ToString() + " / " + Ges.ToString() + " Messages sent. " + Fehler.ToString() + " Errors";
                 }
-                // Integer percentage, rounded down before the cast. For example, 3 of 7 sent gives
-                // 3*100/7 = 42.
-                pbStatus.Value = (double)((Aktuell * 100) / Ges);
+                // Integer percentage, rounded down. For example, 3 of 7 sent gives 3*100/7 = 42.
+                pbStatus.Value = (Aktuell * 100) / Ges;
 
                 Aktuell++;
 
@@ -926,7 +925,7 @@ namespace PersonalOfficeMailer
                         mailitem.Subject = betreff;
                         mailitem.HTMLBody = htmlText;   // Mailinhalt ist ein HTML Text
                         mailitem.BodyFormat = OlBodyFormat.olFormatHTML;
-                        mailitem.ReadReceiptRequested = (bool)(CB_Bestaetigung.IsChecked == true);
+                        mailitem.ReadReceiptRequested = CB_Bestaetigung.IsChecked == true;
                         if (CB_Wichtigkeit.SelectedIndex == 0)
                         {
                             mailitem.Importance = OlImportance.olImportanceHigh;
@@ -1133,7 +1132,7 @@ namespace PersonalOfficeMailer
                 {
                     tbStatus.Text = Aktuell.ToString() + " / " + Ges.ToString() + " Messages sent. " + Fehler.ToString() + " Errors";
                 }
-                pbStatus.Value = (double)((Aktuell * 100) / Ges);
+                pbStatus.Value = (Aktuell * 100) / Ges;
 
                 // No pause after the last record and none in test mode. Delay is in seconds, 0 to
                 // 60 from the slider.
@@ -1151,7 +1150,7 @@ namespace PersonalOfficeMailer
             {
                 tbStatus.Text = Aktuell.ToString() + " / " + Ges.ToString() + " Messages sent. " + Fehler.ToString() + " Errors";
             }
-            pbStatus.Value = (double)((Aktuell * 100) / Ges);
+            pbStatus.Value = (Aktuell * 100) / Ges;
 
 
             Report += "</table>\n";
