@@ -550,37 +550,37 @@ namespace PersonalOfficeMailer
 
         private void BulletedListSplitButton_Click(object sender, RoutedEventArgs e)
         {
-            ListViewModel viewModle = (sender as FrameworkElement).DataContext as ListViewModel;
+            ListViewModel listViewModel = (sender as FrameworkElement).DataContext as ListViewModel;
 
             // Toggles between no list and dot bullets. Any non-bullet list counts as "off".
-            if (string.IsNullOrEmpty(viewModle.ListName) || viewModle.ListName == "NoList" || viewModle.ListName == "Null" || !viewModle.ListName.StartsWith("_Bullet"))
+            if (string.IsNullOrEmpty(listViewModel.ListName) || listViewModel.ListName == "NoList" || listViewModel.ListName == "Null" || !listViewModel.ListName.StartsWith("_Bullet"))
             {
-                viewModle.ListName = "_Bullet_Dot";
+                listViewModel.ListName = "_Bullet_Dot";
             }
             else
             {
-                viewModle.ListName = "NoList";
+                listViewModel.ListName = "NoList";
             }
         }
 
 
         private void NumberedListSplitButton_Click(object sender, RoutedEventArgs e)
         {
-            ListViewModel viewModle = (sender as FrameworkElement).DataContext as ListViewModel;
-            if (string.IsNullOrEmpty(viewModle.ListName) || viewModle.ListName == "NoList" || viewModle.ListName == "Null" || !viewModle.ListName.StartsWith("_Numbering"))
+            ListViewModel listViewModel = (sender as FrameworkElement).DataContext as ListViewModel;
+            if (string.IsNullOrEmpty(listViewModel.ListName) || listViewModel.ListName == "NoList" || listViewModel.ListName == "Null" || !listViewModel.ListName.StartsWith("_Numbering"))
             {
-                viewModle.ListName = "_Numbering_Number_Dot";
+                listViewModel.ListName = "_Numbering_Number_Dot";
             }
             else
             {
-                viewModle.ListName = "NoList";
+                listViewModel.ListName = "NoList";
 
             }
         }
 
         private void InitListOptions()
         {
-            ListViewModel viewModle = new ListViewModel(richTextBoxAdv);
+            ListViewModel listViewModel = new ListViewModel(richTextBoxAdv);
 
             noBulletButton.SetBinding(ToggleButton.IsCheckedProperty, new Binding
             {
@@ -692,7 +692,7 @@ namespace PersonalOfficeMailer
             // get it through the DataContext of their split buttons.
             noListButton.SetBinding(ToggleButton.IsCheckedProperty, new Binding
             {
-                Source = viewModle,
+                Source = listViewModel,
                 Path = new PropertyPath("ListName"),
                 Converter = new ListToggleConverter(),
                 ConverterParameter = "NoList"
@@ -701,7 +701,7 @@ namespace PersonalOfficeMailer
             noListButton.Click += DropDownItem_Click;
             bulletedListButton.SetBinding(ToggleButton.IsCheckedProperty, new Binding
             {
-                Source = viewModle,
+                Source = listViewModel,
                 Path = new PropertyPath("ListName"),
                 Converter = new ListToggleConverter(),
                 ConverterParameter = "_List_Bullet"
@@ -709,7 +709,7 @@ namespace PersonalOfficeMailer
             bulletedListButton.Click += DropDownItem_Click;
             normalListButton.SetBinding(ToggleButton.IsCheckedProperty, new Binding
             {
-                Source = viewModle,
+                Source = listViewModel,
                 Path = new PropertyPath("ListName"),
                 Converter = new ListToggleConverter(),
                 ConverterParameter = "_List_Normal"
@@ -717,15 +717,15 @@ namespace PersonalOfficeMailer
             normalListButton.Click += DropDownItem_Click;
             multilevelListButton.SetBinding(ToggleButton.IsCheckedProperty, new Binding
             {
-                Source = viewModle,
+                Source = listViewModel,
                 Path = new PropertyPath("ListName"),
                 Converter = new ListToggleConverter(),
                 ConverterParameter = "_List_Multilevel"
             });
             multilevelListButton.Click += DropDownItem_Click;
-            bulletedListSplitButton.DataContext = viewModle;
+            bulletedListSplitButton.DataContext = listViewModel;
             bulletedListSplitButton.Click += BulletedListSplitButton_Click;
-            numberedListSplitButton.DataContext = viewModle;
+            numberedListSplitButton.DataContext = listViewModel;
             numberedListSplitButton.Click += NumberedListSplitButton_Click;
         }
 
