@@ -2143,10 +2143,10 @@ namespace PersonalOfficeMailer
         private void OutlookAdressen_laden_Click(object sender, RoutedEventArgs e)  // Adressen aus Outlook laden
         {
             Microsoft.Office.Interop.Outlook.NameSpace MAPI = OutlookApp.GetNamespace("MAPI");
-            MAPIFolder MAPIFolder2 = null;
+            MAPIFolder contactsFolder = null;
             try
             {
-                MAPIFolder2 = MAPI.GetDefaultFolder(OlDefaultFolders.olFolderContacts);
+                contactsFolder = MAPI.GetDefaultFolder(OlDefaultFolders.olFolderContacts);
             }
             catch (Exception ex)
             {
@@ -2172,7 +2172,7 @@ namespace PersonalOfficeMailer
             }
             // Index 0 of the selection list is the plain contacts entry. Distribution list names
             // follow.
-            foreach (object distlist in MAPIFolder2.Items)
+            foreach (object distlist in contactsFolder.Items)
             {
                 if (distlist is Microsoft.Office.Interop.Outlook.DistListItem)
                 {
@@ -2226,7 +2226,7 @@ namespace PersonalOfficeMailer
                 // access throws and the catch skips the item.
                 if (a.CB_Auswahl.SelectedIndex == 0)  /// nur die Kontakte
                 {
-                    foreach (object item in MAPIFolder2.Items)
+                    foreach (object item in contactsFolder.Items)
                     {
                         try
                         {
@@ -2254,7 +2254,7 @@ namespace PersonalOfficeMailer
                 }
                 else
                 {
-                    foreach (object item in MAPIFolder2.Items)
+                    foreach (object item in contactsFolder.Items)
                     {
                         if (item is Microsoft.Office.Interop.Outlook.DistListItem && (item as Microsoft.Office.Interop.Outlook.DistListItem).DLName == a.CB_Auswahl.SelectedValue.ToString())
                         {
@@ -2262,7 +2262,7 @@ namespace PersonalOfficeMailer
                             for (int i = 1; i <= (item as Microsoft.Office.Interop.Outlook.DistListItem).MemberCount; i++)
                             {
                                 Microsoft.Office.Interop.Outlook.Recipient membermail = (item as Microsoft.Office.Interop.Outlook.DistListItem).GetMember(i);
-                                foreach (object item2 in MAPIFolder2.Items)
+                                foreach (object item2 in contactsFolder.Items)
                                 {
                                     // Members are matched to contacts by Email1Address only.
                                     // Members found only under Email2 or Email3, or without a
