@@ -7,6 +7,6 @@ namespace PersonalOfficeMailer
     public class Bilddatei
     {
         public string Dateiname;
-        public string CLSID;
+        public string ContentID;
     }
 }

@@ -331,7 +331,7 @@ namespace PersonalOfficeMailer
                     // image "logo.png" gets "image003.png@00133". From 10 on, the number is
                     // appended after "00", as in "image0010".
                     string cid = "image00" + ix.ToString() + Path.GetExtension(args.Source.ToString()) + "@0013" + ix.ToString();
-                    b.CLSID = cid;
+                    b.ContentID = cid;
 
                     Bildliste.Add(b);
 
@@ -944,7 +944,7 @@ namespace PersonalOfficeMailer
                         foreach (Bilddatei b in Bildliste)
                         {
                             /// Bildanhänge einfügen
-                            string id = b.CLSID;
+                            string id = b.ContentID;
                             string name = b.Dateiname;
                             if (File.Exists(name))
                             {
